@@ -17,10 +17,10 @@ namespace HtmlAgilityPack
 		static extern int VirtualQuery(IntPtr lpAddress, ref MEMORY_BASIC_INFORMATION lpBuffer, int dwLength);
 		private struct MEMORY_BASIC_INFORMATION
 		{
-			internal uint BaseAddress;
-			internal uint AllocationBase;
+			internal IntPtr BaseAddress;
+			internal IntPtr AllocationBase;
 			internal uint AllocationProtect;
-			internal uint RegionSize;
+			internal UIntPtr RegionSize;
 			internal uint State;
 			internal uint Protect;
 			internal uint Type;
@@ -39,12 +39,12 @@ namespace HtmlAgilityPack
 			{
 				// One page below a local still lies within the thread's stack region, so
 				// VirtualQuery describes that region.
-				IntPtr p = new IntPtr((uint)&mem_basic_info - 4096);
+				IntPtr p = new IntPtr((long)&mem_basic_info - 4096);
 				VirtualQuery(p, ref mem_basic_info, sizeof(MEMORY_BASIC_INFORMATION));
 				// The stack grows toward lower addresses and AllocationBase is the bottom of the
 				// stack region, so this difference is the room left. For example, 200000 bytes
 				// free with bytes = 100000 gives 200000 > 165536, which is true.
-				return (long)((uint)p.ToInt64() - mem_basic_info.AllocationBase) > (bytes + STACK_RESERVED_SPACE);
+				return (p.ToInt64() - mem_basic_info.AllocationBase.ToInt64()) > (bytes + STACK_RESERVED_SPACE);
 			}
 		}
 	}
