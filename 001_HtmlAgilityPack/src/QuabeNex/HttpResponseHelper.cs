@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 
-using System.IO;
 using System.Net;
 using System.Collections.Specialized;
 
@@ -49,7 +48,7 @@ namespace QuabeNex
             // not be read again by the caller.
             rs.Close();
             HtmlAgilityPack.HtmlDocument htmlDoc = new HtmlAgilityPack.HtmlDocument();
-            // The buffered stream is passed in as it stands; DetectEncoding in DetectEncoding
+            // The buffered stream is passed in as it stands; DetectEncoding in this class
             // rewinds it again before returning, so the reader's position here does not matter to
             // the caller.
             Encoding TryEncoding = htmlDoc.DetectEncoding(strmMem);
