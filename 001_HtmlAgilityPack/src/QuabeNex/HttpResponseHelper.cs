@@ -51,8 +51,7 @@ namespace QuabeNex
             // The buffered stream is passed in as it stands; DetectEncoding in this class
             // rewinds it again before returning, so the reader's position here does not matter to
             // the caller.
-            Encoding TryEncoding = htmlDoc.DetectEncoding(strmMem);
-            return TryEncoding;
+            return htmlDoc.DetectEncoding(strmMem);
         }
 
         private static System.Text.Encoding GetEncoding(string encodingName, string SourceFieldName)
@@ -150,8 +149,7 @@ namespace QuabeNex
         }
         public static bool IsNullOrEmpty(string oItemValue)
         {
-            bool blnResult = (oItemValue == null || oItemValue.Length == 0);
-            return blnResult;
+            return oItemValue == null || oItemValue.Length == 0;
         }
     
     }
