@@ -79,23 +79,22 @@ namespace Misadex.CvrLookup.Logic
                     // attribute, and an entry starting with "!" must not. "result,!hidden" keeps
                     // only result divs that are not hidden.
                     string[] elements = _itemClasses.Split(',');
-                    bool show = false;
+                    bool skip = false;
                     foreach (string element in elements)
                     {
                         if (element.StartsWith("!"))
                         {
                             if (cls.Contains(element.Substring(1)))
                             {
-                                show = true;
+                                skip = true;
                             }
                         }
                         else if (!cls.Contains(element))
                         {
-                            show = true;
+                            skip = true;
                         }
                     }
-                    // Here show means the item failed a rule and is skipped.
-                    if (show) continue;
+                    if (skip) continue;
 
                     // Each path must match at least one node under the item, or indexing the null
                     // result throws.
